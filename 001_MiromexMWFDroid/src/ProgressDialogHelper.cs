@@ -1,0 +1,17 @@
+using Android.App;
+using Android.Content;
+using Android.Runtime;
+using Android.Views;
+using Android.Widget;
+
+
+namespace Miromex.MWF.Droid
+{
+    public class ProgressDialogHelper
+    {
+        private ProgressDialogHelper() { }
+
+        public static Activity ActivityContext { get; set; }
+    }
+
+}

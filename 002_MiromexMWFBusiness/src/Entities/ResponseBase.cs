@@ -1,0 +1,18 @@
+namespace Miromex.MWF.Business.Entities
+{
+    public class ResponseBase
+    {
+        private string _errorMessage;
+
+        public int ResponseStatus { get; set; }
+
+        /// <summary>
+        /// Never returns null: an unset or null message reads as an empty string.
+        /// </summary>
+        public string ErrorMessage
+        {
+            get { return this._errorMessage ?? string.Empty; }
+            set { _errorMessage = value; }
+        }
+    }
+}
