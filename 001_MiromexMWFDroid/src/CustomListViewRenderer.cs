@@ -1,7 +1,4 @@
 using Android.Content;
-using Android.Database;
-using Android.Views;
-using Java.Util;
 using Miromex.MWF.Controls;
 using Miromex.MWF.Droid;
 using Xamarin.Forms;

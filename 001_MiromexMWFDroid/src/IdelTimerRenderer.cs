@@ -1,7 +1,5 @@
 using Android.Runtime;
-using Android.Views;
 using Java.Lang;
-using Java.Util;
 using Miromex.MWF;
 using Miromex.MWF.Droid;
 using Miromex.MWF.Interface;

@@ -3,7 +3,6 @@ using Android.App;
 using Android.Runtime;
 using Android.OS;
 using Plugin.CurrentActivity;
-using Xamarin.Forms;
 
 namespace Miromex.MWF.Droid
 {

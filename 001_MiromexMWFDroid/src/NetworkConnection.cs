@@ -1,12 +1,11 @@
 using Miromex.MWF.Interface;
 using Android.Net;
 using Android.Content;
-using Android.Views;
 using Android.Widget;
 using Android.OS;
 using Android.App;
-using Android.Net.Wifi;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Miromex.MWF.Droid.NetworkConnection))]
 namespace Miromex.MWF.Droid
 {
     public class NetworkConnection : INetworkConnection

@@ -3,6 +3,7 @@ using Android.App;
 using Android.Util;
 using Miromex.MWF.Interface;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Miromex.MWF.Droid.ProgressDialogRenderer))]
 namespace Miromex.MWF.Droid
 {
     public class ProgressDialogRenderer : IProgressIndicator

@@ -136,7 +136,7 @@ namespace Miromex.MWF
 
             // A confirmed logout, or a server reply saying the session is already gone, both clear
             // local login state; any other failure keeps the user on the current page.
-            if (logOutResponse != null && logOutResponse.ResponseStatus != Business.Common.Enums.ResponseStatus.Unknown && logOutResponse.IsLogout)
+            if (logOutResponse != null && logOutResponse.ResponseStatus != Business.Entities.ResponseStatus.Error && logOutResponse.IsLogout)
             {
                 App.IsUserLoggedIn = false;
                 SessionHelper.BellatrixToken = string.Empty;

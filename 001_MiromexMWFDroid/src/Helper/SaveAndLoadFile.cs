@@ -13,7 +13,6 @@ using Android.Content;
 using Android.OS;
 using Android.App;
 using Android;
-using Java.Net;
 using System.Net;
 
 [assembly: Dependency(typeof(SaveAndLoadFile))]

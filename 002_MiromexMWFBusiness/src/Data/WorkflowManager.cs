@@ -23,7 +23,7 @@ namespace Miromex.MWF.Business.Data
 
             #region ServiceCode
             ServiceHelper serviceHelper = new ServiceHelper();
-            ServiceRequest<Dictionary<string, string>> serviceRequest = serviceHelper.CreateServiceRequest(Constants.GET, Constants.SearchWorkflowsApi, searchWorkflowsRequestParams);
+            ServiceRequest<Dictionary<string, string>> serviceRequest = serviceHelper.CreateServiceRequest<Dictionary<string, string>>(Constants.GET, Constants.SearchWorkflowsApi, searchWorkflowsRequestParams);
             ServiceResponse<SearchWorkflowsResponse> fanpageServicesResponse = serviceHelper.ExecuteServiceRequest<Dictionary<string, string>, SearchWorkflowsResponse>(serviceRequest);
 
             // Any entry in ErrorCollection discards the whole response, even if Response was
@@ -49,7 +49,7 @@ namespace Miromex.MWF.Business.Data
 
             #region ServiceCode
             ServiceHelper serviceHelper = new ServiceHelper();
-            ServiceRequest<Dictionary<string, string>> serviceRequest = serviceHelper.CreateServiceRequest(Constants.GET, Constants.GetWorkflowDetails, GetWorkflowDetailsParams);
+            ServiceRequest<Dictionary<string, string>> serviceRequest = serviceHelper.CreateServiceRequest<Dictionary<string, string>>(Constants.GET, Constants.GetWorkflowDetails, GetWorkflowDetailsParams);
             ServiceResponse<WorkflowDetailsResponse> fanpageServicesResponse = serviceHelper.ExecuteServiceRequest<Dictionary<string, string>, WorkflowDetailsResponse>(serviceRequest);
 
             if (fanpageServicesResponse.ErrorCollection.Count > 0)
@@ -75,9 +75,8 @@ namespace Miromex.MWF.Business.Data
 
             #region ServiceCode
             ServiceHelper serviceHelper = new ServiceHelper();
-            // isServiceResponseStream asks the helper to treat the body as a stream rather than
-            // deserialising it.
-            ServiceRequest<Dictionary<string, string>> serviceRequest = serviceHelper.CreateServiceRequest(Constants.GET, Constants.GetDocumentStream, GetDocumentStreamParams, isServiceResponseStream: true);
+            // IsDocument asks the helper to treat the body as a stream rather than deserialising it.
+            ServiceRequest<Dictionary<string, string>> serviceRequest = serviceHelper.CreateServiceRequest<Dictionary<string, string>>(Constants.GET, Constants.GetDocumentStream, GetDocumentStreamParams, IsDocument: true);
             return serviceHelper.ExecuteServiceRequest<Dictionary<string, string>, string>(serviceRequest);
             #endregion
         }
@@ -92,13 +91,13 @@ namespace Miromex.MWF.Business.Data
             {
                 {"documentId", documentId}
             };
-            foreach (var formName in formNameList.FormNamesField)
-                getFormDataPdfStreamParams.Add("FormNames", formName);
+            // Every form name goes in one query value, separated by commas.
+            getFormDataPdfStreamParams.Add("FormNames", string.Join(",", formNameList.FormNamesField));
 
 
             #region ServiceCode
             ServiceHelper serviceHelper = new ServiceHelper();
-            ServiceRequest<Dictionary<string, string>> serviceRequest = serviceHelper.CreateServiceRequest(Constants.GET, Constants.GetFormDataPdfStream, getFormDataPdfStreamParams, isServiceResponseStream: true);
+            ServiceRequest<Dictionary<string, string>> serviceRequest = serviceHelper.CreateServiceRequest<Dictionary<string, string>>(Constants.GET, Constants.GetFormDataPdfStream, getFormDataPdfStreamParams, IsDocument: true);
             ServiceResponse<string> fanpageServicesResponse = serviceHelper.ExecuteServiceRequest<Dictionary<string, string>, string>(serviceRequest);
 
             if (fanpageServicesResponse.ErrorCollection.Count > 0)
@@ -126,7 +125,7 @@ namespace Miromex.MWF.Business.Data
 
             #region ServiceCode
             ServiceHelper serviceHelper = new ServiceHelper();
-            ServiceRequest<Dictionary<string, string>> serviceRequest = serviceHelper.CreateServiceRequest(Constants.GET, Constants.GetWorkflowActionNames, GetWorkflowActionNamesParams);
+            ServiceRequest<Dictionary<string, string>> serviceRequest = serviceHelper.CreateServiceRequest<Dictionary<string, string>>(Constants.GET, Constants.GetWorkflowActionNames, GetWorkflowActionNamesParams);
             ServiceResponse<WorkflowActionNamesResponse> fanpageServicesResponse = serviceHelper.ExecuteServiceRequest<Dictionary<string, string>, WorkflowActionNamesResponse>(serviceRequest);
 
             if (fanpageServicesResponse.ErrorCollection.Count > 0)
@@ -153,7 +152,7 @@ namespace Miromex.MWF.Business.Data
             ApproveAllowedParams.Add("costCenter", costCenter);
             #region ServiceCode
             ServiceHelper serviceHelper = new ServiceHelper();
-            ServiceRequest<Dictionary<string, string>> serviceRequest = serviceHelper.CreateServiceRequest(Constants.GET, Constants.ApproveAllowed, ApproveAllowedParams);
+            ServiceRequest<Dictionary<string, string>> serviceRequest = serviceHelper.CreateServiceRequest<Dictionary<string, string>>(Constants.GET, Constants.ApproveAllowed, ApproveAllowedParams);
             ServiceResponse<ApproveAllowedResponse> fanpageServicesResponse = serviceHelper.ExecuteServiceRequest<Dictionary<string, string>, ApproveAllowedResponse>(serviceRequest);
 
             if (fanpageServicesResponse.ErrorCollection.Count > 0)
@@ -180,7 +179,7 @@ namespace Miromex.MWF.Business.Data
             ApproveWorkflowParams.Add("costCenter", costCenter);
             #region ServiceCode
             ServiceHelper serviceHelper = new ServiceHelper();
-            ServiceRequest<Dictionary<string, string>> serviceRequest = serviceHelper.CreateServiceRequest(Constants.GET, Constants.ApproveWorkflow, ApproveWorkflowParams);
+            ServiceRequest<Dictionary<string, string>> serviceRequest = serviceHelper.CreateServiceRequest<Dictionary<string, string>>(Constants.GET, Constants.ApproveWorkflow, ApproveWorkflowParams);
             ServiceResponse<ProcessWorkflowResponse> fanpageServicesResponse = serviceHelper.ExecuteServiceRequest<Dictionary<string, string>, ProcessWorkflowResponse>(serviceRequest);
             
             if (fanpageServicesResponse.ErrorCollection.Count > 0)
@@ -210,7 +209,7 @@ namespace Miromex.MWF.Business.Data
             ApproveAboveLimitParams.Add("nextApproverLimit", approverLimit);
             #region ServiceCode
             ServiceHelper serviceHelper = new ServiceHelper();
-            ServiceRequest<Dictionary<string, string>> serviceRequest = serviceHelper.CreateServiceRequest(Constants.GET, Constants.ApproveAboveLimitWorkflow, ApproveAboveLimitParams);
+            ServiceRequest<Dictionary<string, string>> serviceRequest = serviceHelper.CreateServiceRequest<Dictionary<string, string>>(Constants.GET, Constants.ApproveAboveLimitWorkflow, ApproveAboveLimitParams);
             ServiceResponse<ProcessWorkflowResponse> fanpageServicesResponse = serviceHelper.ExecuteServiceRequest<Dictionary<string, string>, ProcessWorkflowResponse>(serviceRequest);
 
             if (fanpageServicesResponse.ErrorCollection.Count > 0)

@@ -14,7 +14,7 @@ namespace Miromex.MWF.Business.Entities
         /// <summary>
         /// The ResponseStatus.
         /// </summary>
-        public int ResponseStatus { get; set; }
+        public ResponseStatus ResponseStatus { get; set; }
 
         /// <summary>
         /// The ErrorMessage.

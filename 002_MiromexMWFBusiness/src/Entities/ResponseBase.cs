@@ -4,7 +4,7 @@ namespace Miromex.MWF.Business.Entities
     {
         private string _errorMessage;
 
-        public int ResponseStatus { get; set; }
+        public ResponseStatus ResponseStatus { get; set; }
 
         /// <summary>
         /// Never returns null: an unset or null message reads as an empty string.

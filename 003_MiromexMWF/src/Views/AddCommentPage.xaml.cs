@@ -44,17 +44,17 @@ namespace Miromex.MWF.Views
                 };
 
                 postFeedbackResponse = wfManager.PostFeedback(request);
-                // A response counts as success only when it is non-null, not Faild and IsSubmitted
+                // A response counts as success only when it is non-null, not Error and IsSubmitted
                 // is true; IsSubmitted false shows the service's ErrorMessage, and anything else
                 // shows the generic communication error.
-                if (postFeedbackResponse != null && postFeedbackResponse.ResponseStatus != ResponseStatus.Faild && postFeedbackResponse.IsSubmitted == true)
+                if (postFeedbackResponse != null && postFeedbackResponse.ResponseStatus != ResponseStatus.Error && postFeedbackResponse.IsSubmitted == true)
                 {
                     DisplayAlert(ResourceTextHelper.ResourceData["Common"]["AddComment"], ResourceTextHelper.ResourceData["Common"]["AddCommentSuccessfully"], ResourceTextHelper.ResourceData["Common"]["OK"]);
                     // This pushes the detail page and pops all popups, and CloseAllPopup below
                     // also pops them, so on success the pop is requested twice.
                     OpenWorkflowDetailPage(documentId);
                 }
-                else if (postFeedbackResponse != null && postFeedbackResponse.ResponseStatus != ResponseStatus.Faild && postFeedbackResponse.IsSubmitted == false)
+                else if (postFeedbackResponse != null && postFeedbackResponse.ResponseStatus != ResponseStatus.Error && postFeedbackResponse.IsSubmitted == false)
                 {
                     DisplayAlert(ResourceTextHelper.ResourceData["Common"]["Error"], postFeedbackResponse.ErrorMessage, ResourceTextHelper.ResourceData["Common"]["OK"]);
                 }

@@ -1,4 +1,3 @@
-using Miromex.MWF.Business.Common;
 using Miromex.MWF.Business.Data;
 using Miromex.MWF.Business.Entities;
 using Miromex.MWF.Business.Helpers;
@@ -127,7 +126,7 @@ namespace Miromex.MWF.Views
             if (pageName == ResourceTextHelper.ResourceData["Common"]["Searchpage"])
                 LogoutButton.IsVisible = false;
 
-            if (workFlowResponse != null && workFlowResponse.ResponseStatus != AppEnums.ResponseStatus.Fail)
+            if (workFlowResponse != null && workFlowResponse.ResponseStatus != ResponseStatus.Error)
             {
                 // A successful response with a null or empty WorkFlows list shows the no-data
                 // label in place of the list.
@@ -143,7 +142,7 @@ namespace Miromex.MWF.Views
                     NoDataFound.IsVisible = true;
                 }
             }
-            else if ((workFlowResponse != null) && workFlowResponse.ResponseStatus == AppEnums.ResponseStatus.Fail && workFlowResponse.ErrorMessage.Contains(ResourceTextHelper.ResourceData["Common"]["SessionDoesNotExists"]))
+            else if ((workFlowResponse != null) && workFlowResponse.ResponseStatus == ResponseStatus.Error && workFlowResponse.ErrorMessage.Contains(ResourceTextHelper.ResourceData["Common"]["SessionDoesNotExists"]))
             {
                 // DisplayAlert is not awaited, so LogOut starts while the alert is still shown.
                 DisplayAlert(ResourceTextHelper.ResourceData["Common"]["Error"],
@@ -152,7 +151,7 @@ namespace Miromex.MWF.Views
 
                 LogOut();
             }
-            else if ((workFlowResponse != null) && workFlowResponse.ResponseStatus == AppEnums.ResponseStatus.Fail)
+            else if ((workFlowResponse != null) && workFlowResponse.ResponseStatus == ResponseStatus.Error)
             {
                 if (pageName == ResourceTextHelper.ResourceData["Common"]["Searchpage"])
                 {
@@ -258,7 +257,7 @@ namespace Miromex.MWF.Views
             if (IsServiceCallCompleted)
                 progressIndicator.HideDialog();
 
-            if (logOutResponse != null && logOutResponse.ResponseStatus != AppEnums.ResponseStatus.Fail && logOutResponse.IsLogout)
+            if (logOutResponse != null && logOutResponse.ResponseStatus != ResponseStatus.Error && logOutResponse.IsLogout)
             {
                 // Session state is cleared before navigation; the login page is inserted under
                 // this page and this page is popped, so back from login cannot return here.

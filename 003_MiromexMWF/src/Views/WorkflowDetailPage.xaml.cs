@@ -146,7 +146,7 @@ namespace Miromex.MWF.Views
 			{
 				progressIndicator.HideDialog();
 			}
-			if (workflowDetailsResponse != null && workflowDetailsResponse.ResponseStatus != ResponsesStatus.Error)
+			if (workflowDetailsResponse != null && workflowDetailsResponse.ResponseStatus != ResponseStatus.Error)
 			{
 				if (workflowDetailsResponse.WorkFlowDetails != null)
 				{
@@ -162,13 +162,13 @@ namespace Miromex.MWF.Views
 					return null;
 				}
 			}
-			else if (workflowDetailsResponse != null && workflowDetailsResponse.ResponseStatus == ResponsesStatus.Error && workflowDetailsResponse.ErrorMessage.Contains(ResourceTextHelper.ResourceData["Common"]["SessionDoesNotExists"]))
+			else if (workflowDetailsResponse != null && workflowDetailsResponse.ResponseStatus == ResponseStatus.Error && workflowDetailsResponse.ErrorMessage.Contains(ResourceTextHelper.ResourceData["Common"]["SessionDoesNotExists"]))
 			{
 				await DisplayAlert(ResourceTextHelper.ResourceData["Common"]["Error"], workflowDetailsResponse.ErrorMessage, ResourceTextHelper.ResourceData["Common"]["OK"]);
 				LogOut();
 				return null;
 			}
-			else if (workflowDetailsResponse != null && workflowDetailsResponse.ResponseStatus == ResponsesStatus.Error)
+			else if (workflowDetailsResponse != null && workflowDetailsResponse.ResponseStatus == ResponseStatus.Error)
 			{
 				await DisplayAlert(ResourceTextHelper.ResourceData["Common"]["Error"], workflowDetailsResponse.ErrorMessage, ResourceTextHelper.ResourceData["Common"]["OK"]);
 				return null;
@@ -200,7 +200,7 @@ namespace Miromex.MWF.Views
 			{
 				progressIndicator.HideDialog();
 			}
-			if (workflowActionNamesResponse != null && workflowActionNamesResponse.ResponseStatus != ResponsesStatus.Error)
+			if (workflowActionNamesResponse != null && workflowActionNamesResponse.ResponseStatus != ResponseStatus.Error)
 			{
 				if (workflowActionNamesResponse.ActionNames != null)
 				{
@@ -228,7 +228,7 @@ namespace Miromex.MWF.Views
 					return null;
 				}
 			}
-			else if (workflowActionNamesResponse != null && workflowActionNamesResponse.ResponseStatus == ResponsesStatus.Error)
+			else if (workflowActionNamesResponse != null && workflowActionNamesResponse.ResponseStatus == ResponseStatus.Error)
 			{
 				await DisplayAlert(ResourceTextHelper.ResourceData["Common"]["Error"], workflowActionNamesResponse.ErrorMessage, ResourceTextHelper.ResourceData["Common"]["OK"]);
 				return null;
@@ -254,11 +254,11 @@ namespace Miromex.MWF.Views
 			WorkflowManager workflowManager = new WorkflowManager();
 			ApproveAllowedResponse approveAllowedResponse = new ApproveAllowedResponse();
 			approveAllowedResponse = workflowManager.ApproveAllowed(documentId, purchaseAmount, costCenter);
-			if (approveAllowedResponse != null && approveAllowedResponse.ResponseStatus != ResponsesStatus.Error)
+			if (approveAllowedResponse != null && approveAllowedResponse.ResponseStatus != ResponseStatus.Error)
 			{
 				return approveAllowedResponse.IsAllowed;
 			}
-			else if (approveAllowedResponse != null && approveAllowedResponse.ResponseStatus == ResponsesStatus.Error)
+			else if (approveAllowedResponse != null && approveAllowedResponse.ResponseStatus == ResponseStatus.Error)
 			{
 				DisplayAlert(ResourceTextHelper.ResourceData["Common"]["Error"], approveAllowedResponse.ErrorMessage, ResourceTextHelper.ResourceData["Common"]["OK"]);
 				return false;
@@ -385,7 +385,7 @@ namespace Miromex.MWF.Views
 				progressIndicator.HideDialog();
 			}
 			// Local logout state is cleared only when the server confirms IsLogout.
-			if (logOutResponse != null && logOutResponse.ResponseStatus != ResponsesStatus.Error && logOutResponse.IsLogout == true)
+			if (logOutResponse != null && logOutResponse.ResponseStatus != ResponseStatus.Error && logOutResponse.IsLogout == true)
 			{
 				App.IsUserLoggedIn = false;
 				SessionHelper.BellatrixToken = string.Empty;
