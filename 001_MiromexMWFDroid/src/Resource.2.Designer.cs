@@ -3,7 +3,6 @@
 namespace Miromex.MWF.Droid {
 	
 	
-	[global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "1.0.0.0")]
 	public partial class Resource {
 		
 		public class String {
@@ -416,8 +415,14 @@ namespace Miromex.MWF.Droid {
 			// aapt resource value: 0x7f0d0087
 			public const int mtrl_picker_toggle_to_year_selection = 2131558535;
 			
+			// aapt resource value: 0x7f0d0093
+			public const int network_msg = 2131558547;
+			
 			// aapt resource value: 0x7f0d0088
 			public const int no_internet_msg = 2131558536;
+			
+			// aapt resource value: 0x7f0d0094
+			public const int notification_permission = 2131558548;
 			
 			// aapt resource value: 0x7f0d0089
 			public const int overflow_tab_title = 2131558537;

@@ -306,6 +306,7 @@ namespace Miromex.MWF.Droid {
 			public const int ic_mtrl_chip_checked_black = 2131165487;
 			public const int ic_mtrl_chip_checked_circle = 2131165488;
 			public const int ic_mtrl_chip_close_circle = 2131165489;
+			public const int ic_notification = 2131165564;
 			public const int ic_unchecked_checkbox = 2131165490;
 			public const int ic_vol_mute = 2131165491;
 			public const int ic_vol_type_speaker_dark = 2131165492;
@@ -383,6 +384,16 @@ namespace Miromex.MWF.Droid {
 			}
 
 			private Drawable() {
+			}
+		}
+		public partial class Layout {
+			public const int Tabbar = 2131427328;
+			public const int Toolbar = 2131427329;
+			static Layout() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+
+			private Layout() {
 			}
 		}
 	}

@@ -8,6 +8,12 @@ using Android.StandIn;
 namespace Android.Runtime
 {
     public enum JniHandleOwnership { DoNotTransfer = 0, TransferLocalRef = 1, TransferGlobalRef = 2 }
+
+    /// <summary>The ids in the app's Resource class are final here: there is nothing to update.</summary>
+    public static class ResourceIdManager
+    {
+        public static void UpdateIdValues() { }
+    }
 }
 
 namespace Android.Util

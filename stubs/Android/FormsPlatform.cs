@@ -184,8 +184,12 @@ namespace Xamarin.Forms.Platform.Android
             old?.SendDisappearing();
             if (page == null) return;
             CreateRenderers(page);
+            EnablePlatform(page);
             page.SendAppearing();
         }
+
+        /// <summary>Marks the page as shown by a platform, which lets its queued alerts through.</summary>
+        static void EnablePlatform(Page page) => page.IsPlatformEnabled = true;
 
         public static void CreateRenderers(Element element)
         {

@@ -165,12 +165,12 @@ namespace Android.StandIn
             Options = options ?? new DeviceOptions();
             AppAssembly = appAssembly;
             DataFolder = Path.GetFullPath(dataFolder);
-            FilesFolder = Path.Combine(DataFolder, "files");
+            // Android gives each app its own home: SpecialFolder.Personal is the app's files folder.
+            System.Environment.SetEnvironmentVariable("HOME", DataFolder);
+            FilesFolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal, System.Environment.SpecialFolderOption.DoNotVerify);
             ExternalFolder = Path.Combine(DataFolder, "external");
             Directory.CreateDirectory(FilesFolder);
             Directory.CreateDirectory(ExternalFolder);
-            // Android gives each app its own home: SpecialFolder.Personal is the app's files folder.
-            System.Environment.SetEnvironmentVariable("HOME", FilesFolder);
             Looper = new MainLooper();
             Current = this;
         }

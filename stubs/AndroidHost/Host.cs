@@ -3,7 +3,7 @@
 // text and takes typed touches. Used as a console program (Program.cs) and in-process by tests.
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
+using Stopwatch = System.Diagnostics.Stopwatch;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -36,19 +36,21 @@ namespace AndroidHost
 
         public Phone Phone { get; }
 
+        static Dictionary<FieldInfo, object> _initialStatics;
+
         /// <summary>The app's code keeps state in static fields; each host starts it afresh, as a new
-        /// process would.</summary>
+        /// process would, by putting back the values those fields had before the first start.</summary>
         static void ResetStatics()
         {
-            var assemblies = new[] { AppAssembly, typeof(Miromex.MWF.App).Assembly, typeof(Miromex.MWF.Business.Helpers.SessionHelper).Assembly, typeof(Phone).Assembly };
-            foreach (var type in assemblies.SelectMany(a => a.GetTypes()).Where(t => !t.IsGenericTypeDefinition))
+            if (_initialStatics == null)
             {
-                foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Where(f => !f.IsLiteral && !f.IsInitOnly))
-                {
-                    field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
-                }
-                type.TypeInitializer?.Invoke(null, null);
+                var assemblies = new[] { AppAssembly, typeof(Miromex.MWF.App).Assembly, typeof(Miromex.MWF.Business.Helpers.SessionHelper).Assembly, typeof(Phone).Assembly };
+                var types = assemblies.SelectMany(a => a.GetTypes()).Where(t => !t.IsGenericTypeDefinition).ToList();
+                types.ForEach(t => System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(t.TypeHandle));
+                _initialStatics = types.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    .Where(f => !f.IsLiteral && !f.IsInitOnly).ToDictionary(f => f, f => f.GetValue(null));
             }
+            foreach (var field in _initialStatics) field.Key.SetValue(null, field.Value);
             typeof(MessagingCenter).GetMethod("ClearSubscribers", BindingFlags.Static | BindingFlags.NonPublic)?.Invoke(null, null);
         }
 
@@ -77,6 +79,7 @@ namespace AndroidHost
                 }
                 return 0;
             });
+            WaitQuiet();
             return Screen();
         }
 
@@ -117,6 +120,7 @@ namespace AndroidHost
             if (verb == "wait")
             {
                 Thread.Sleep(TimeSpan.FromSeconds(double.Parse(rest, System.Globalization.CultureInfo.InvariantCulture)));
+                WaitQuiet();
                 return Screen();
             }
             string error = Phone.Looper.Invoke(() =>
@@ -130,7 +134,13 @@ namespace AndroidHost
                 {
                     return e.Message;
                 }
+                catch (Exception e)
+                {
+                    _crashes.AppendLine("crash: " + e);
+                    return null;
+                }
             });
+            WaitQuiet();
             return (error == null ? "" : "! " + error + "\n") + Screen();
         }
 
@@ -318,8 +328,8 @@ namespace AndroidHost
             {
                 case Button b: return ": " + Quote(b.Text) + state;
                 case Label l: return string.IsNullOrEmpty(l.Text) ? null : ": " + Quote(l.Text);
-                case Entry e: return ": " + Quote(e.Text) + (string.IsNullOrEmpty(e.Placeholder) ? "" : " placeholder " + Quote(e.Placeholder)) + state;
-                case Editor ed: return ": " + Quote(ed.Text) + state;
+                case Entry e: return ": " + Quote(e.Text ?? "") + (string.IsNullOrEmpty(e.Placeholder) ? "" : " placeholder " + Quote(e.Placeholder)) + state;
+                case Editor ed: return ": " + Quote(ed.Text ?? "") + state;
                 case Switch sw: return sw.IsToggled ? ": on" : ": off";
                 case Picker p: return ": " + Quote(p.Title) + " items [" + string.Join(", ", p.Items) + "] selected " + Quote(p.SelectedItem?.ToString());
                 case ListView _: return ":";

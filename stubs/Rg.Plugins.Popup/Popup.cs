@@ -40,6 +40,8 @@ namespace Rg.Plugins.Popup.Services
                 page.NavigationProxy.Inner = main.Navigation;
             }
             _stack.Add(page);
+            // Shown by the platform: the page's alerts now reach the screen.
+            page.IsPlatformEnabled = true;
             page.SendAppearing();
             page.SendAppearingAnimationEnd();
             return Task.CompletedTask;
