@@ -100,6 +100,11 @@ namespace Miromex.MWF.Droid
         {
             PermissionsImplementation.Current.OnRequestPermissionsResult(requestCode, permissions, grantResults);
         }
+        protected override void OnNewIntent(Intent intent)
+        {
+            base.OnNewIntent(intent);
+            Intent = intent;
+        }
         protected override void OnStop()
         {
             base.OnStop();

@@ -16,6 +16,7 @@ using Android;
 using System.Net;
 
 [assembly: Dependency(typeof(SaveAndLoadFile))]
+[assembly: ExportRenderer(typeof(CustomWebView), typeof(SaveAndLoadFile))]
 namespace Miromex.MWF.Droid.Helper
 {
     class SaveAndLoadFile : WebViewRenderer, ISaveAndLoadFile
@@ -72,7 +73,7 @@ namespace Miromex.MWF.Droid.Helper
             }
             catch (Exception e)
             {
-                Toast.MakeText(Forms.Context, "There's no app to open dpf files", ToastLength.Short).Show();
+                Toast.MakeText(Forms.Context, "There's no app to open pdf files", ToastLength.Short).Show();
             }
 
         }

@@ -350,10 +350,11 @@ namespace Miromex.MWF.Views
                 // The login state and token are cleared before navigating, so the login page
                 // starts with no session.
                 SessionHelper.BellatrixToken = string.Empty;
-                // The login page is inserted beneath this page and this page is then popped, so
-                // back navigation cannot return to the approval screen.
-                this.Navigation.InsertPageBefore(new LoginPage(), this);
+                // The login page is inserted beneath the page under this popup, that page is popped
+                // and the popups closed, so back navigation cannot return to the approval screen.
+                this.Navigation.InsertPageBefore(new LoginPage(), this.Navigation.NavigationStack.Last());
                 await this.Navigation.PopAsync();
+                await this.Navigation.PopAllPopupAsync();
             }
             else
             {
@@ -371,8 +372,9 @@ namespace Miromex.MWF.Views
                 {
                     App.IsUserLoggedIn = false;
                     SessionHelper.BellatrixToken = string.Empty;
-                    this.Navigation.InsertPageBefore(new LoginPage(), this);
+                    this.Navigation.InsertPageBefore(new LoginPage(), this.Navigation.NavigationStack.Last());
                     this.Navigation.PopAsync();
+                    this.Navigation.PopAllPopupAsync();
                 }
                 else
                 {

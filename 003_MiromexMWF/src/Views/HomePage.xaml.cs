@@ -75,6 +75,12 @@ namespace Miromex.MWF.Views
                     workFlowResponse = workflowManager.SearchData(workFlowBaseData);
                     IsServiceCallCompleted = true;
                 });
+                // IsServiceCallCompleted is set only inside the task, so if SearchData throws, the
+                // await rethrows before this line and the loading dialog stays open; the exception
+                // then escapes an async void method. The dialog is hidden before the results are
+                // shown, since an expired session's logout shows its own dialog on the same indicator.
+                if (IsServiceCallCompleted)
+                    progressIndicator.HideDialog();
                 SetListViewDisplay(workFlowResponse, ResourceTextHelper.ResourceData["Common"]["Searchpage"]);
             }
             else
@@ -84,13 +90,10 @@ namespace Miromex.MWF.Views
                     workFlowResponse = workflowManager.SearchData(null);
                     IsServiceCallCompleted = true;
                 });
+                if (IsServiceCallCompleted)
+                    progressIndicator.HideDialog();
                 SetListViewDisplay(workFlowResponse, ResourceTextHelper.ResourceData["Common"]["Homepage"]);
             }
-            // IsServiceCallCompleted is set only inside the task, so if SearchData throws, the
-            // await rethrows before this line and the loading dialog stays open; the exception
-            // then escapes an async void method.
-            if (IsServiceCallCompleted)
-                progressIndicator.HideDialog();
         }
 
         /// <summary>

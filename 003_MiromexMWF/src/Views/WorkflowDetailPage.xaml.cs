@@ -27,6 +27,7 @@ namespace Miromex.MWF.Views
 		public WorkflowDetailPage(string documentIdParam)
 		{
 			InitializeComponent();
+			SetResourceText();
 			documentId = documentIdParam;
 			// GetWorkflowDetails is async void, so the constructor returns before the details
 			// arrive and the page may show empty bindings until the service call finishes.
