@@ -47,7 +47,6 @@ namespace Android.OS
     /// <summary>Posts to the main thread's queue.</summary>
     public class Handler : Java.Lang.Object
     {
-        public bool Post(Action action) { Phone.Current.Looper.Post(action); return true; }
         public bool Post(Java.Lang.IRunnable runnable) { Phone.Current.Looper.Post(runnable.Run, 0, runnable); return true; }
         public bool PostDelayed(Java.Lang.IRunnable runnable, long delayMillis) { Phone.Current.Looper.Post(runnable.Run, delayMillis, runnable); return true; }
         public void RemoveCallbacks(Java.Lang.IRunnable runnable) => Phone.Current.Looper.Remove(runnable);
@@ -89,7 +88,6 @@ namespace Android.Content
     public abstract class Context : Java.Lang.Object
     {
         public const string ConnectivityService = "connectivity";
-        public const string NotificationService = "notification";
 
         public virtual string PackageName => "com.miromex.synergizemwf";
         public Android.Content.Res.AssetManager Assets { get; } = new Android.Content.Res.AssetManager();
@@ -99,7 +97,6 @@ namespace Android.Content
             switch (name)
             {
                 case ConnectivityService: return new Android.Net.ConnectivityManager();
-                case NotificationService: return new NotificationManager();
                 default: return null;
             }
         }

@@ -85,9 +85,6 @@ namespace Rg.Plugins.Popup.Extensions
         public static Task PushPopupAsync(this INavigation navigation, PopupPage page, bool animate = true)
             => PopupNavigation.Instance.PushAsync(page, animate);
 
-        public static Task PopPopupAsync(this INavigation navigation, bool animate = true)
-            => PopupNavigation.Instance.PopAsync(animate);
-
         public static Task PopAllPopupAsync(this INavigation navigation, bool animate = true)
             => PopupNavigation.Instance.PopAllAsync(animate);
     }
@@ -125,7 +122,7 @@ namespace Rg.Plugins.Popup.Pages
 
 namespace Rg.Plugins.Popup.Animations
 {
-    public enum MoveAnimationOptions { Center, Left, Right, Top, Bottom }
+    public enum MoveAnimationOptions { Center, Bottom }
 
     public class ScaleAnimation
     {
@@ -134,8 +131,6 @@ namespace Rg.Plugins.Popup.Animations
         public double ScaleIn { get; set; }
         public double ScaleOut { get; set; }
         public uint DurationIn { get; set; }
-        public uint DurationOut { get; set; }
         public Easing EasingIn { get; set; }
-        public Easing EasingOut { get; set; }
     }
 }
