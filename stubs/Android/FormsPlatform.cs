@@ -175,7 +175,7 @@ namespace Xamarin.Forms.Platform.Android
 
         void FollowPage()
         {
-            if (State != global::Android.App.ActivityState.Resumed && State != global::Android.App.ActivityState.Created) return;
+            if (State != global::Android.App.ActivityState.Resumed) return;
             Page page = FormsApplication?.MainPage;
             while (page is IPageContainer<Page> container && container.CurrentPage != null) page = container.CurrentPage;
             if (page == _shown) return;
@@ -204,12 +204,6 @@ namespace Xamarin.Forms.Platform.Android
                 }
             }
             foreach (var child in ((IElementController)element).LogicalChildren.ToList()) CreateRenderers(child);
-        }
-
-        protected override void OnResume()
-        {
-            base.OnResume();
-            FollowPage();
         }
 
         public override void OnBackPressed()

@@ -271,7 +271,7 @@ namespace AndroidHost
             {
                 case Button b: return b.Text;
                 case Label l: return l.Text;
-                case InputView i: return i.GetType().GetProperty("Text").GetValue(i) as string;
+                case InputView i: return i.Text;
                 default: return null;
             }
         }
