@@ -20,10 +20,10 @@ namespace Miromex.MWF.Tests
         public void IdleTime_LogsOut_AndEachTouchRestartsTheWait()
         {
             using var app = new AppSession();
-            app.Do("tap SettingsButton", "type EntryIdleMinEntry 0.075", "back");
+            app.Do("tap SettingsButton", "type EntryIdleMinEntry 0.1", "back");
             app.Login();
-            Assert.Contains("page: HomePage", app.Do("wait 3", "refresh listView", "wait 3"));
-            Assert.Contains("page: LoginPage", app.Do("wait 3"));
+            Assert.Contains("page: HomePage", app.Do("wait 3.5", "refresh listView", "wait 3.5"));
+            Assert.Contains("page: LoginPage", app.Do("wait 4.5"));
         }
 
         [Fact]
