@@ -64,6 +64,7 @@ namespace Miromex.MWF.Views
             IProgressIndicator progressIndicator = DependencyService.Get<IProgressIndicator>();
             progressIndicator.ShowDialog("Loading...");
             SearchWorkflowsResponse workFlowResponse = new SearchWorkflowsResponse();
+            string pageName;
 
             // previousPage holds the resource text passed to SetResourceText by the constructor,
             // so only a page built with search criteria runs the criteria search; the
@@ -75,13 +76,7 @@ namespace Miromex.MWF.Views
                     workFlowResponse = workflowManager.SearchData(workFlowBaseData);
                     IsServiceCallCompleted = true;
                 });
-                // IsServiceCallCompleted is set only inside the task, so if SearchData throws, the
-                // await rethrows before this line and the loading dialog stays open; the exception
-                // then escapes an async void method. The dialog is hidden before the results are
-                // shown, since an expired session's logout shows its own dialog on the same indicator.
-                if (IsServiceCallCompleted)
-                    progressIndicator.HideDialog();
-                SetListViewDisplay(workFlowResponse, ResourceTextHelper.ResourceData["Common"]["Searchpage"]);
+                pageName = ResourceTextHelper.ResourceData["Common"]["Searchpage"];
             }
             else
             {
@@ -90,10 +85,15 @@ namespace Miromex.MWF.Views
                     workFlowResponse = workflowManager.SearchData(null);
                     IsServiceCallCompleted = true;
                 });
-                if (IsServiceCallCompleted)
-                    progressIndicator.HideDialog();
-                SetListViewDisplay(workFlowResponse, ResourceTextHelper.ResourceData["Common"]["Homepage"]);
+                pageName = ResourceTextHelper.ResourceData["Common"]["Homepage"];
             }
+            // IsServiceCallCompleted is set only inside the task, so if SearchData throws, the
+            // await rethrows before this line and the loading dialog stays open; the exception
+            // then escapes an async void method. The dialog is hidden before the results are
+            // shown, since an expired session's logout shows its own dialog on the same indicator.
+            if (IsServiceCallCompleted)
+                progressIndicator.HideDialog();
+            SetListViewDisplay(workFlowResponse, pageName);
         }
 
         /// <summary>
