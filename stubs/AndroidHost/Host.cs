@@ -74,8 +74,9 @@ namespace AndroidHost
                 var tokenFile = Path.Combine(Phone.DataFolder, "firebase-token");
                 if (!File.Exists(tokenFile))
                 {
-                    File.WriteAllText(tokenFile, Guid.NewGuid().ToString("N"));
-                    Phone.Looper.Post(() => NewMessagingService().OnNewToken(File.ReadAllText(tokenFile)));
+                    var token = Guid.NewGuid().ToString("N");
+                    File.WriteAllText(tokenFile, token);
+                    Phone.Looper.Post(() => NewMessagingService().OnNewToken(token));
                 }
                 return 0;
             });
