@@ -175,14 +175,21 @@ namespace Miromex.MWF.Tests
         }
 
         [Fact]
-        public void TakeAction_ExpiredSession_EndsOnLoginPage_WithoutThePopup()
+        public void TakeAction_WithoutDetailsIsAnError_ExpiredSessionEndsOnLoginPage()
         {
             using var app = new AppSession();
             app.Login();
+
+            // With no network the details are not loaded, so there is nothing to act on.
+            app.Do("network off", "answer Cancel", "item listView 1");
+            var screen = app.Do("tap btnActionButton");
+            Assert.Contains("dialog: \"Error\" \"Error communicating with the server. Please try again.\" [OK]", screen);
+            Assert.DoesNotContain("crash:", screen);
+            app.Do("answer OK", "network on", "back");
             app.Do("item listView 1", "tap btnActionButton", "item listViewApproval 1");
             new AuthenticateManager().LogOff();
 
-            var screen = app.Do("tap BtnSubmitAction");
+            screen = app.Do("tap BtnSubmitAction");
             Assert.Contains("dialog: \"Error\" \"Session does not exist\" [OK]", screen);
             Assert.DoesNotContain("crash:", screen);
             screen = app.Do("answer OK");

@@ -145,7 +145,7 @@ namespace Miromex.MWF.Views
                     NoDataFound.IsVisible = true;
                 }
             }
-            else if ((workFlowResponse != null) && workFlowResponse.ResponseStatus == ResponseStatus.Error && workFlowResponse.ErrorMessage.Contains(ResourceTextHelper.ResourceData["Common"]["SessionDoesNotExists"]))
+            else if ((workFlowResponse != null) && workFlowResponse.ResponseStatus == ResponseStatus.Error && workFlowResponse.ErrorMessage != null && workFlowResponse.ErrorMessage.Contains(ResourceTextHelper.ResourceData["Common"]["SessionDoesNotExists"]))
             {
                 // DisplayAlert is not awaited, so LogOut starts while the alert is still shown.
                 DisplayAlert(ResourceTextHelper.ResourceData["Common"]["Error"],
@@ -167,7 +167,7 @@ namespace Miromex.MWF.Views
                     // On the home list an empty result comes back as a failure containing "No
                     // records found"; that text is compared as written, not from resources, and is
                     // hidden so an empty queue raises no alert.
-                    if (!workFlowResponse.ErrorMessage.Contains("No records found"))
+                    if (workFlowResponse.ErrorMessage == null || !workFlowResponse.ErrorMessage.Contains("No records found"))
                     {
                         DisplayAlert(ResourceTextHelper.ResourceData["Common"]["Error"],
                                     workFlowResponse.ErrorMessage,

@@ -163,7 +163,7 @@ namespace Miromex.MWF.Views
 					return null;
 				}
 			}
-			else if (workflowDetailsResponse != null && workflowDetailsResponse.ResponseStatus == ResponseStatus.Error && workflowDetailsResponse.ErrorMessage.Contains(ResourceTextHelper.ResourceData["Common"]["SessionDoesNotExists"]))
+			else if (workflowDetailsResponse != null && workflowDetailsResponse.ResponseStatus == ResponseStatus.Error && workflowDetailsResponse.ErrorMessage != null && workflowDetailsResponse.ErrorMessage.Contains(ResourceTextHelper.ResourceData["Common"]["SessionDoesNotExists"]))
 			{
 				await DisplayAlert(ResourceTextHelper.ResourceData["Common"]["Error"], workflowDetailsResponse.ErrorMessage, ResourceTextHelper.ResourceData["Common"]["OK"]);
 				LogOut();
@@ -278,8 +278,7 @@ namespace Miromex.MWF.Views
 				var item = e.Item;
 				byte[] documentContent = null;
 				// The id comes from the hidden DocumentId label bound to the details, not from the
-				// documentId field. When that label is empty, no download happens and
-				// documentContent stays null when the page is pushed.
+				// documentId field. When that label is empty, nothing is downloaded or opened.
 				if (!string.IsNullOrEmpty(DocumentId.Text))
 				{
 					var serviceResponse = new Business.Services.ServiceResponse<string>();
@@ -313,6 +312,11 @@ namespace Miromex.MWF.Views
 						return;
 					}
 				}
+				else
+				{
+					await DisplayAlert(ResourceTextHelper.ResourceData["Common"]["Error"], "DocumentId can not be null", ResourceTextHelper.ResourceData["Common"]["OK"]);
+					return;
+				}
 				// The documentId field names the document, while the content was fetched with the
 				// label's id.
 				WorkflowDocumentPage workflowDocumentPage = new WorkflowDocumentPage(documentContent, documentId);
@@ -338,6 +342,12 @@ namespace Miromex.MWF.Views
 			// The field is refreshed from the binding context so the action request matches what
 			// is displayed.
 			workFlowDetails = (WorkFlowDetails)stkWorkFlowDetails.BindingContext;
+			// With no details loaded (still loading, or the load failed) there is nothing to act on.
+			if (workFlowDetails == null)
+			{
+				await DisplayAlert(ResourceTextHelper.ResourceData["Common"]["Error"], ResourceTextHelper.ResourceData["Common"]["ErrorCommunicating"], ResourceTextHelper.ResourceData["Common"]["OK"]);
+				return;
+			}
 			var approvalWorkflow = await GetWorkflowActionNames(workFlowDetails);
 			// A null result means an alert was already shown, so nothing more is done here.
 			if (approvalWorkflow == null)
@@ -445,9 +455,8 @@ namespace Miromex.MWF.Views
 					{
 						progressIndicator.HideDialog();
 					}
-					// A null PdfStream with no error message passes this check. Only a non-null
-					// stream of length zero counts as empty.
-					if (!string.IsNullOrEmpty(serviceResponse.ErrorMessage) || (serviceResponse.PdfStream != null && serviceResponse.PdfStream.Length == 0))
+					// A missing stream counts as empty, like a stream of length zero.
+					if (!string.IsNullOrEmpty(serviceResponse.ErrorMessage) || serviceResponse.PdfStream == null || serviceResponse.PdfStream.Length == 0)
 					{
 						await DisplayAlert(ResourceTextHelper.ResourceData["Common"]["Error"], string.IsNullOrEmpty(serviceResponse.ErrorMessage) == true ? "Content length of form data can not be zero": serviceResponse.ErrorMessage, ResourceTextHelper.ResourceData["Common"]["OK"]);
 						return;
