@@ -115,6 +115,9 @@ namespace Miromex.MWF.Droid
         }
         protected override void OnDestroy()
         {
+            // The network dialog belongs to this activity's window; a new activity makes its own.
+            dialog?.Dismiss();
+            dialog = null;
             base.OnDestroy();
         }
         protected override void OnPause()

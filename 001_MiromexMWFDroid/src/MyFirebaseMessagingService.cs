@@ -51,13 +51,13 @@ namespace Miromex.MWF.Droid
             {
                 intent = new Intent(this, typeof(ReceiveDataActivity));
                 intent.PutExtra("_NotificationData", data);
-                pendingIntent = PendingIntent.GetActivity(this, 0, intent, PendingIntentFlags.OneShot);
+                pendingIntent = PendingIntent.GetActivity(this, getRandomId(), intent, PendingIntentFlags.OneShot);
             }
             else
             {
                 intent = new Intent(this, typeof(MainActivity));
                 intent.PutExtra("_NotificationData", data);
-                pendingIntent = PendingIntent.GetActivity(this, 0, intent, PendingIntentFlags.OneShot);
+                pendingIntent = PendingIntent.GetActivity(this, getRandomId(), intent, PendingIntentFlags.OneShot);
             }
 
             var notificationBuilder = new Notification.Builder(this)

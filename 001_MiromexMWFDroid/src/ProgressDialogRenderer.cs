@@ -32,7 +32,7 @@ namespace Miromex.MWF.Droid
             {
                 if (progressDialog != null && progressDialog.IsShowing)
                 {
-                    progressDialog.Hide();
+                    progressDialog.Dismiss();
                 }
             }
             catch (System.Exception ex)

@@ -205,6 +205,14 @@ namespace Android.Provider
     }
 }
 
+namespace Android.Views
+{
+    public class WindowManagerBadTokenException : Java.Lang.Exception
+    {
+        public WindowManagerBadTokenException(string message) : base(message) { }
+    }
+}
+
 namespace Android.Widget
 {
     public enum ToastLength { Short = 0, Long = 1 }

@@ -115,11 +115,15 @@ namespace Android.App
     public class AlertDialog : Java.Lang.Object
     {
         readonly ShownDialog _shown = new ShownDialog();
+        Context _context;
 
         public bool IsShowing => Phone.Current.Dialogs.Contains(_shown);
 
         public void Show()
         {
+            // A dialog lives in the window of the activity it was built for.
+            if (_context is Activity activity && activity.State == ActivityState.Destroyed)
+                throw new Android.Views.WindowManagerBadTokenException("Unable to add window -- token is not valid; is your activity running?");
             if (!IsShowing) Phone.Current.Dialogs.Add(_shown);
         }
 
@@ -130,8 +134,9 @@ namespace Android.App
             readonly List<KeyValuePair<string, EventHandler<DialogClickEventArgs>>> _buttons = new List<KeyValuePair<string, EventHandler<DialogClickEventArgs>>>();
             string _title, _message;
             bool _cancelable = true;
+            readonly Context _context;
 
-            public Builder(Context context) { }
+            public Builder(Context context) { _context = context; }
             public Builder SetCancelable(bool cancelable) { _cancelable = cancelable; return this; }
             public Builder SetTitle(string title) { _title = title; return this; }
             public Builder SetMessage(string message) { _message = message; return this; }
@@ -140,7 +145,7 @@ namespace Android.App
 
             public AlertDialog Create()
             {
-                var dialog = new AlertDialog();
+                var dialog = new AlertDialog { _context = _context };
                 var buttons = _buttons.ToList();
                 dialog._shown.Title = _title;
                 dialog._shown.Message = _message;
@@ -185,6 +190,7 @@ namespace Android.App
             IsShowing = false;
             Phone.Current.Progress.Remove(_message);
         }
+        public void Dismiss() => Hide();
     }
 
     [Flags]
@@ -193,9 +199,24 @@ namespace Android.App
     public class PendingIntent : Java.Lang.Object
     {
         readonly Intent _intent;
-        PendingIntent(Intent intent) { _intent = intent; }
-        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent(intent);
-        public void Send() => Phone.Current.StartActivity(_intent);
+        readonly string _key;
+        readonly PendingIntentFlags _flags;
+        PendingIntent(Intent intent, string key, PendingIntentFlags flags) { _intent = intent; _key = key; _flags = flags; }
+
+        /// <summary>As on Android, asking again for the same request code and target (extras aside)
+        /// gives back the pending intent the system still holds, with its first extras.</summary>
+        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags)
+        {
+            var key = requestCode + " " + intent;
+            if (!Phone.Current.PendingIntents.TryGetValue(key, out var held)) Phone.Current.PendingIntents[key] = held = new PendingIntent(intent, key, flags);
+            return held;
+        }
+
+        public void Send()
+        {
+            if (_flags.HasFlag(PendingIntentFlags.OneShot)) Phone.Current.PendingIntents.Remove(_key);
+            Phone.Current.StartActivity(_intent);
+        }
     }
 
     public enum NotificationImportance { Default = 3, High = 4 }

@@ -191,6 +191,7 @@ namespace Android.StandIn
         public readonly List<string> Toasts = new List<string>();
         public readonly List<Intent> Started = new List<Intent>();
         public readonly List<Notification> StatusBar = new List<Notification>();
+        public readonly Dictionary<string, PendingIntent> PendingIntents = new Dictionary<string, PendingIntent>();
         readonly List<KeyValuePair<BroadcastReceiver, IntentFilter>> _receivers = new List<KeyValuePair<BroadcastReceiver, IntentFilter>>();
 
         public Activity Top => Activities.LastOrDefault();

@@ -50,6 +50,10 @@ namespace Miromex.MWF.Tests
             app.Do("open 1");
             Assert.DoesNotContain("background", app.Screen);
             Assert.Contains("Label: \"INV-2024-001\"", app.Screen);
+
+            // A second notification while the first is still untapped opens its own workflow.
+            app.Do(PushFor("1002"), PushFor("1003"), "open 2");
+            Assert.Contains("Label: \"INV-2024-023\"", app.Screen);
         }
 
         [Fact]
@@ -63,6 +67,11 @@ namespace Miromex.MWF.Tests
             app.Do("answer Go to Settings");
             Assert.Contains("started: Intent { act=android.settings.SETTINGS }", app.Screen);
             Assert.DoesNotContain("dialog:", app.Screen);
+
+            // Closed and started again, the app warns in its new activity.
+            app.Do("network on", "back");
+            app.Host.Launch();
+            Assert.Contains("No network connection", app.Do("network off"));
         }
 
         [Fact]
