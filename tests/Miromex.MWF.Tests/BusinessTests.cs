@@ -289,6 +289,13 @@ namespace Miromex.MWF.Tests
             Assert.Contains("Vendor: Alder Paper Co", Text(document.BinaryResponse));
             Assert.Null(unknown.BinaryResponse);
             Assert.Equal("Document 9999 not found", Assert.Single(unknown.ErrorCollection).ErrorMessage);
+
+            // The entity overload keeps the document flag as well.
+            var helper = new ServiceHelper();
+            var request = helper.CreateServiceRequest(Constants.GET, Constants.GetDocumentStream + "?documentId=1001&extension=pdf", new ReasonModel(), IsDocument: true);
+            var byEntity = helper.ExecuteServiceRequest<ReasonModel, string>(request);
+            Assert.Empty(byEntity.ErrorCollection);
+            Assert.Equal(document.BinaryResponse, byEntity.BinaryResponse);
         }
 
         [Fact]
@@ -308,7 +315,7 @@ namespace Miromex.MWF.Tests
         }
 
         [Fact]
-        public async Task ServiceHelper_RecordsErrorsInsteadOfThrowing()
+        public async Task ServiceHelper_UsesAGivenBaseUrl_AndRecordsErrorsInsteadOfThrowing()
         {
             string url = $"http://127.0.0.1:{TestService.FreePort()}";
             await using var other = WebApplication.CreateBuilder(new[] { "--urls", url, "--Logging:LogLevel:Default=Warning" }).Build();
@@ -319,11 +326,13 @@ namespace Miromex.MWF.Tests
             {
                 ConfigurationHelper.Settings = new Settings { WebServiceUrl = $"http://127.0.0.1:{TestService.FreePort()}/" };
                 var unreachable = Call(Constants.GetWorkflowActionNames);
+                var givenUrl = Call("api/forbidden", new Uri(url + "/"));
                 ConfigurationHelper.Settings = new Settings { WebServiceUrl = url + "/" };
                 var forbidden = Call("api/forbidden");
                 var notJson = Call("api/notjson");
 
                 Assert.NotEmpty(Assert.Single(unreachable.ErrorCollection).ExceptionMessage);
+                Assert.Contains(givenUrl.ErrorCollection, e => e.ErrorCode == 403);
                 Assert.Contains(forbidden.ErrorCollection, e => e.ExceptionMessage == "Error while communicating with server." && e.ErrorCode == 403);
                 Assert.NotEmpty(Assert.Single(notJson.ErrorCollection).ExceptionMessage);
                 Assert.Null(notJson.Response);
@@ -334,10 +343,10 @@ namespace Miromex.MWF.Tests
             }
         }
 
-        static ServiceResponse<WorkflowActionNamesResponse> Call(string path)
+        static ServiceResponse<WorkflowActionNamesResponse> Call(string path, Uri baseUrl = null)
         {
             var helper = new ServiceHelper();
-            var request = helper.CreateServiceRequest<Dictionary<string, string>>(Constants.GET, path, new Dictionary<string, string>());
+            var request = helper.CreateServiceRequest<Dictionary<string, string>>(Constants.GET, path, new Dictionary<string, string>(), apiBaseUrl: baseUrl);
             return helper.ExecuteServiceRequest<Dictionary<string, string>, WorkflowActionNamesResponse>(request);
         }
     }

@@ -82,14 +82,15 @@ namespace Miromex.MWF.Business.Helpers
         }
 
         /// <summary>
-        /// Built on every read. A null or relative WebServiceUrl throws here, inside
-        /// ExecuteServiceRequest's try, and ends up as an error entry.
+        /// The base URL given to CreateServiceRequest, else built from the settings on every read.
+        /// A null or relative WebServiceUrl throws here, inside ExecuteServiceRequest's try, and
+        /// ends up as an error entry.
         /// </summary>
         private Uri ServiceUrl
         {
             get
             {
-                return new Uri(ConfigurationHelper.Settings.WebServiceUrl);
+                return _APIBaseUrl ?? new Uri(ConfigurationHelper.Settings.WebServiceUrl);
             }
         }
         /// <summary>
@@ -103,6 +104,7 @@ namespace Miromex.MWF.Business.Helpers
             request.InputEntity = entity;
             request.QueryStringParams = new Dictionary<string, string>();
             request.ActionVerb = actionVerb;
+            request.IsDocument = IsDocument;
             _SecureToken = secureToken;
             _APIBaseUrl = apiBaseUrl;
             return request;
@@ -132,7 +134,7 @@ namespace Miromex.MWF.Business.Helpers
         public ServiceResponse<TResult> ExecuteServiceRequest<TRequest, TResult>(ServiceRequest<TRequest> request)
         {
             ServiceResponse<TResult> response = new ServiceResponse<TResult>();
-            HttpResponseMessage resultResponse = new HttpResponseMessage();
+            HttpResponseMessage resultResponse = null;
             try
             {
                 using (HttpClient httpClient = new HttpClient(new LoggingHandler(new HttpClientHandler())))
@@ -226,12 +228,12 @@ namespace Miromex.MWF.Business.Helpers
             catch (Exception exc)
             {
                 // Every exception becomes one error entry, including timeouts, URL errors and JSON
-                // errors.
+                // errors; with no reply at all the code is 0.
                 response.ErrorCollection.Add(new ServiceError()
                 {
                     ExceptionMessage = exc.Message,
                     ExceptionStackTrace = exc.StackTrace,
-                    ErrorCode = (int)resultResponse.StatusCode
+                    ErrorCode = resultResponse == null ? 0 : (int)resultResponse.StatusCode
                 });
             }
             finally
