@@ -10,8 +10,8 @@ namespace Miromex.MWF.Business.Data
 	{
 		/// <summary>
 		/// Runs synchronously; the task is already complete when returned. A transport or parse
-		/// error gives false with the generic message. A nonzero ResponseStatus counts as success,
-		/// and zero means the credentials were rejected.
+		/// error gives false with the generic message. A ResponseStatus other than Error counts as
+		/// success, and Error means the credentials were rejected.
 		/// </summary>
 		public async Task<KeyValuePair<bool, string>> Login(LoginModel loginModel)
 		{
@@ -22,7 +22,7 @@ namespace Miromex.MWF.Business.Data
 			{
 				return new KeyValuePair<bool, string>(false, Constants.ErrorCommunicating);
 			}
-			else if (response.Response != null && response.Response.ResponseStatus != 0)
+			else if (response.Response != null && response.Response.ResponseStatus != ResponseStatus.Error)
 			{
 				// Keeps only the user name and device token, so the password is not held in the
 				// session.
@@ -31,7 +31,7 @@ namespace Miromex.MWF.Business.Data
 				// On success the text is the server's ErrorMessage, empty when it sent none.
 				return new KeyValuePair<bool, string>(true, response.Response.ErrorMessage);
 			}
-			else if (response.Response != null && response.Response.ResponseStatus == 0)
+			else if (response.Response != null && response.Response.ResponseStatus == ResponseStatus.Error)
 			{
 				return new KeyValuePair<bool, string>(false, Constants.AuthenticationFailed);
 			}

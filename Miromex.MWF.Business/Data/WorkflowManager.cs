@@ -24,17 +24,17 @@ namespace Miromex.MWF.Business.Data
             #region ServiceCode
             ServiceHelper serviceHelper = new ServiceHelper();
             ServiceRequest<Dictionary<string, string>> serviceRequest = serviceHelper.CreateServiceRequest<Dictionary<string, string>>(Constants.GET, Constants.SearchWorkflowsApi, searchWorkflowsRequestParams);
-            ServiceResponse<SearchWorkflowsResponse> fanpageServicesResponse = serviceHelper.ExecuteServiceRequest<Dictionary<string, string>, SearchWorkflowsResponse>(serviceRequest);
+            ServiceResponse<SearchWorkflowsResponse> serviceResponse = serviceHelper.ExecuteServiceRequest<Dictionary<string, string>, SearchWorkflowsResponse>(serviceRequest);
 
             // Any entry in ErrorCollection discards the whole response, even if Response was
             // filled in.
-            if (fanpageServicesResponse.ErrorCollection.Count > 0)
+            if (serviceResponse.ErrorCollection.Count > 0)
             {
                 return null;
             }
             else
             {
-                return fanpageServicesResponse.Response;
+                return serviceResponse.Response;
             }
             #endregion
         }
@@ -50,15 +50,15 @@ namespace Miromex.MWF.Business.Data
             #region ServiceCode
             ServiceHelper serviceHelper = new ServiceHelper();
             ServiceRequest<Dictionary<string, string>> serviceRequest = serviceHelper.CreateServiceRequest<Dictionary<string, string>>(Constants.GET, Constants.GetWorkflowDetails, GetWorkflowDetailsParams);
-            ServiceResponse<WorkflowDetailsResponse> fanpageServicesResponse = serviceHelper.ExecuteServiceRequest<Dictionary<string, string>, WorkflowDetailsResponse>(serviceRequest);
+            ServiceResponse<WorkflowDetailsResponse> serviceResponse = serviceHelper.ExecuteServiceRequest<Dictionary<string, string>, WorkflowDetailsResponse>(serviceRequest);
 
-            if (fanpageServicesResponse.ErrorCollection.Count > 0)
+            if (serviceResponse.ErrorCollection.Count > 0)
             {
                 return null;
             }
             else
             {
-                return fanpageServicesResponse.Response;
+                return serviceResponse.Response;
             }
             #endregion
         }
@@ -98,19 +98,19 @@ namespace Miromex.MWF.Business.Data
             #region ServiceCode
             ServiceHelper serviceHelper = new ServiceHelper();
             ServiceRequest<Dictionary<string, string>> serviceRequest = serviceHelper.CreateServiceRequest<Dictionary<string, string>>(Constants.GET, Constants.GetFormDataPdfStream, getFormDataPdfStreamParams, IsDocument: true);
-            ServiceResponse<string> fanpageServicesResponse = serviceHelper.ExecuteServiceRequest<Dictionary<string, string>, string>(serviceRequest);
+            ServiceResponse<string> serviceResponse = serviceHelper.ExecuteServiceRequest<Dictionary<string, string>, string>(serviceRequest);
 
-            if (fanpageServicesResponse.ErrorCollection.Count > 0)
+            if (serviceResponse.ErrorCollection.Count > 0)
             {
                 // Messages are joined with no separator, so errors "A" and "B" give "AB". An empty
                 // message list gives "".
-                var errorMessage = fanpageServicesResponse.ErrorCollection.Aggregate("", (current, serviceError) => current + serviceError.ErrorMessage);
+                var errorMessage = serviceResponse.ErrorCollection.Aggregate("", (current, serviceError) => current + serviceError.ErrorMessage);
                 return new ElectronicFormDataResponse { ErrorMessage = errorMessage };
             }
 
             // For stream requests the payload is read from BinaryResponse. Response is not used
             // here.
-            return new ElectronicFormDataResponse { PdfStream = fanpageServicesResponse.BinaryResponse };
+            return new ElectronicFormDataResponse { PdfStream = serviceResponse.BinaryResponse };
             #endregion
         }
 
@@ -126,15 +126,15 @@ namespace Miromex.MWF.Business.Data
             #region ServiceCode
             ServiceHelper serviceHelper = new ServiceHelper();
             ServiceRequest<Dictionary<string, string>> serviceRequest = serviceHelper.CreateServiceRequest<Dictionary<string, string>>(Constants.GET, Constants.GetWorkflowActionNames, GetWorkflowActionNamesParams);
-            ServiceResponse<WorkflowActionNamesResponse> fanpageServicesResponse = serviceHelper.ExecuteServiceRequest<Dictionary<string, string>, WorkflowActionNamesResponse>(serviceRequest);
+            ServiceResponse<WorkflowActionNamesResponse> serviceResponse = serviceHelper.ExecuteServiceRequest<Dictionary<string, string>, WorkflowActionNamesResponse>(serviceRequest);
 
-            if (fanpageServicesResponse.ErrorCollection.Count > 0)
+            if (serviceResponse.ErrorCollection.Count > 0)
             {
                 return null;
             }
             else
             {
-                return fanpageServicesResponse.Response;
+                return serviceResponse.Response;
             }
             #endregion
         }
@@ -153,15 +153,15 @@ namespace Miromex.MWF.Business.Data
             #region ServiceCode
             ServiceHelper serviceHelper = new ServiceHelper();
             ServiceRequest<Dictionary<string, string>> serviceRequest = serviceHelper.CreateServiceRequest<Dictionary<string, string>>(Constants.GET, Constants.ApproveAllowed, ApproveAllowedParams);
-            ServiceResponse<ApproveAllowedResponse> fanpageServicesResponse = serviceHelper.ExecuteServiceRequest<Dictionary<string, string>, ApproveAllowedResponse>(serviceRequest);
+            ServiceResponse<ApproveAllowedResponse> serviceResponse = serviceHelper.ExecuteServiceRequest<Dictionary<string, string>, ApproveAllowedResponse>(serviceRequest);
 
-            if (fanpageServicesResponse.ErrorCollection.Count > 0)
+            if (serviceResponse.ErrorCollection.Count > 0)
             {
                 return null;
             }
             else
             {
-                return fanpageServicesResponse.Response;
+                return serviceResponse.Response;
             }
             #endregion
         }
@@ -180,15 +180,15 @@ namespace Miromex.MWF.Business.Data
             #region ServiceCode
             ServiceHelper serviceHelper = new ServiceHelper();
             ServiceRequest<Dictionary<string, string>> serviceRequest = serviceHelper.CreateServiceRequest<Dictionary<string, string>>(Constants.GET, Constants.ApproveWorkflow, ApproveWorkflowParams);
-            ServiceResponse<ProcessWorkflowResponse> fanpageServicesResponse = serviceHelper.ExecuteServiceRequest<Dictionary<string, string>, ProcessWorkflowResponse>(serviceRequest);
+            ServiceResponse<ProcessWorkflowResponse> serviceResponse = serviceHelper.ExecuteServiceRequest<Dictionary<string, string>, ProcessWorkflowResponse>(serviceRequest);
             
-            if (fanpageServicesResponse.ErrorCollection.Count > 0)
+            if (serviceResponse.ErrorCollection.Count > 0)
             {
                 return null;
             }
             else
             {
-                return fanpageServicesResponse.Response;
+                return serviceResponse.Response;
             }
             #endregion
         }
@@ -210,15 +210,15 @@ namespace Miromex.MWF.Business.Data
             #region ServiceCode
             ServiceHelper serviceHelper = new ServiceHelper();
             ServiceRequest<Dictionary<string, string>> serviceRequest = serviceHelper.CreateServiceRequest<Dictionary<string, string>>(Constants.GET, Constants.ApproveAboveLimitWorkflow, ApproveAboveLimitParams);
-            ServiceResponse<ProcessWorkflowResponse> fanpageServicesResponse = serviceHelper.ExecuteServiceRequest<Dictionary<string, string>, ProcessWorkflowResponse>(serviceRequest);
+            ServiceResponse<ProcessWorkflowResponse> serviceResponse = serviceHelper.ExecuteServiceRequest<Dictionary<string, string>, ProcessWorkflowResponse>(serviceRequest);
 
-            if (fanpageServicesResponse.ErrorCollection.Count > 0)
+            if (serviceResponse.ErrorCollection.Count > 0)
             {
                 return null;
             }
             else
             {
-                return fanpageServicesResponse.Response;
+                return serviceResponse.Response;
             }
             #endregion
         }
@@ -240,12 +240,12 @@ namespace Miromex.MWF.Business.Data
             serviceRequest.QueryStringParams.Add("purchaseAmt", workFlowRequest.purchaseAmt);
             serviceRequest.QueryStringParams.Add("costCenter", workFlowRequest.costCenter);
 
-            ServiceResponse<ProcessWorkflowResponse> fanpageServicesResponse = serviceHelper.ExecuteServiceRequest<ReasonModel, ProcessWorkflowResponse>(serviceRequest);
+            ServiceResponse<ProcessWorkflowResponse> serviceResponse = serviceHelper.ExecuteServiceRequest<ReasonModel, ProcessWorkflowResponse>(serviceRequest);
 
-            if (fanpageServicesResponse.ErrorCollection.Count > 0)
+            if (serviceResponse.ErrorCollection.Count > 0)
                 return null;
 
-            return fanpageServicesResponse.Response;
+            return serviceResponse.Response;
             #endregion
         }
 
@@ -264,11 +264,11 @@ namespace Miromex.MWF.Business.Data
             serviceRequest.QueryStringParams.Add("purchaseAmt", workFlowRequest.purchaseAmt);
             serviceRequest.QueryStringParams.Add("costCenter", workFlowRequest.costCenter);
 
-            ServiceResponse<ProcessWorkflowResponse> fanpageServicesResponse = serviceHelper.ExecuteServiceRequest<ReasonModel, ProcessWorkflowResponse>(serviceRequest);
-            if (fanpageServicesResponse.ErrorCollection.Count > 0)
+            ServiceResponse<ProcessWorkflowResponse> serviceResponse = serviceHelper.ExecuteServiceRequest<ReasonModel, ProcessWorkflowResponse>(serviceRequest);
+            if (serviceResponse.ErrorCollection.Count > 0)
                 return null;
 
-            return fanpageServicesResponse.Response;
+            return serviceResponse.Response;
             #endregion
         }
 
@@ -283,11 +283,11 @@ namespace Miromex.MWF.Business.Data
 
             serviceRequest.QueryStringParams.Add("documentId", postFeedbackRequest.documentId);
 
-            ServiceResponse<PostFeedbackResponse> fanpageServicesResponse = serviceHelper.ExecuteServiceRequest<FeedbackModel, PostFeedbackResponse>(serviceRequest);
-            if (fanpageServicesResponse.ErrorCollection.Count > 0)
+            ServiceResponse<PostFeedbackResponse> serviceResponse = serviceHelper.ExecuteServiceRequest<FeedbackModel, PostFeedbackResponse>(serviceRequest);
+            if (serviceResponse.ErrorCollection.Count > 0)
                 return null;
 
-            return fanpageServicesResponse.Response;
+            return serviceResponse.Response;
             #endregion
         }
 

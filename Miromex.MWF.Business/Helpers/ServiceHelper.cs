@@ -58,7 +58,7 @@ namespace Miromex.MWF.Business.Helpers
         /// <summary>
         /// Returns the device token stored at login.
         /// </summary>
-        private string LoginUserIPAddress
+        private string LoginUserDeviceToken
         {
 
             get
@@ -194,12 +194,12 @@ namespace Miromex.MWF.Business.Helpers
 
                     // A body that does not match TResult makes DeserializeObject throw, and the
                     // catch reports it.
-                    if (!string.IsNullOrEmpty(apiResponse) && !(request.IsDocument))
+                    if (!string.IsNullOrEmpty(apiResponse) && !request.IsDocument)
                     {
                         response.Response = JsonConvert.DeserializeObject<TResult>(apiResponse);
 
                     }
-                    else if ((!request.IsDocument))
+                    else if (!request.IsDocument)
                     {
                         // Reached for every non-200 status and for an empty 200 body. The body was
                         // not read, so ExceptionStackTrace holds an empty string.
