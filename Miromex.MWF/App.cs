@@ -67,13 +67,13 @@ namespace Miromex.MWF
                 try
                 {
                     Android.Util.Log.Debug("TAG_DATA_NOTIFI", "getNotificationData : " + arg);
-                    var ser = JObject.Parse(arg);
+                    var notificationJson = JObject.Parse(arg);
 
                     // The payload must carry "msgparam" as a JSON array of Key/Value pairs; if it
-                    // is missing, emp is null and the catch below swallows the error.
-                    var emp = ser["msgparam"];
+                    // is missing, messageParameters is null and the catch below swallows the error.
+                    var messageParameters = notificationJson["msgparam"];
 
-                    notificationData = JsonConvert.DeserializeObject<List<KeyValuePair<string, string>>>(emp.ToString());
+                    notificationData = JsonConvert.DeserializeObject<List<KeyValuePair<string, string>>>(messageParameters.ToString());
                     // Notifications that arrive while logged out are ignored and do not open a
                     // page.
                     if (notificationData != null && App.IsUserLoggedIn)
@@ -199,10 +199,9 @@ namespace Miromex.MWF
             var filename = Constants.ResourceFile;
             string resourceJson = string.Empty;
 
-            string resJson = text;
             // The bundled resource text is written to local storage on every launch, so the stored
             // copy always matches the embedded resource.
-            DependencyService.Get<ISaveAndLoadFile>().SaveTextAsync(filename, resJson);
+            DependencyService.Get<ISaveAndLoadFile>().SaveTextAsync(filename, text);
 
             if (DependencyService.Get<ISaveAndLoadFile>().FileExists(filename))
             {

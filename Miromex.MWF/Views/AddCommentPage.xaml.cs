@@ -28,10 +28,7 @@ namespace Miromex.MWF.Views
         protected void OnAddCommentButtonClicked(object sender, EventArgs e)
         {
             WorkflowManager wfManager = new WorkflowManager();
-            PostFeedbackResponse postFeedbackResponse = new PostFeedbackResponse();
-            WorkFlowDetails wfDetails = new WorkFlowDetails();
-
-            wfDetails = (WorkFlowDetails)stkWorkFlowDetails.BindingContext;
+            WorkFlowDetails wfDetails = (WorkFlowDetails)stkWorkFlowDetails.BindingContext;
             string documentId = wfDetails?.DocumentId;
 
             if (documentId != null)
@@ -43,7 +40,7 @@ namespace Miromex.MWF.Views
                     Feedback = EntryFeedback.Text
                 };
 
-                postFeedbackResponse = wfManager.PostFeedback(request);
+                PostFeedbackResponse postFeedbackResponse = wfManager.PostFeedback(request);
                 // A response counts as success only when it is non-null, not Error and IsSubmitted
                 // is true; IsSubmitted false shows the service's ErrorMessage, and anything else
                 // shows the generic communication error.
@@ -87,7 +84,7 @@ namespace Miromex.MWF.Views
 
         protected override async void OnAppearingAnimationEnd()
         {
-            var animationDuration = (uint)400;
+            uint animationDuration = 400;
 
             // The 200 ms delay sets a floor on the first phase, which otherwise lasts as long as
             // the 400 ms spring translate.

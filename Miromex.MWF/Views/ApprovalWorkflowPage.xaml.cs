@@ -125,23 +125,21 @@ namespace Miromex.MWF.Views
             {
                 WorkflowManager workflowManager = new WorkflowManager();
                 ProcessWorkflowResponse processWorkflowResponse = new ProcessWorkflowResponse();
-                WorkFlowDetails workFlowDetails = new WorkFlowDetails();
                 // The binding context set in SetApprovalAction is the source of the document
-                // fields sent to the service. The new instance created above is replaced straight
-                // away.
-                workFlowDetails = (WorkFlowDetails)stkWorkFlowDetails.BindingContext;
+                // fields sent to the service.
+                WorkFlowDetails workFlowDetails = (WorkFlowDetails)stkWorkFlowDetails.BindingContext;
                 var documentId = workFlowDetails.DocumentId;
                 // A missing amount is sent as "0". For example, a null PurchaseAmount sends "0",
                 // and 1250.5 sends "1250.5" in the current culture's format.
                 var purchaseAmount = !workFlowDetails.PurchaseAmount.HasValue ? "0" : Convert.ToString(workFlowDetails.PurchaseAmount);
-                var in_RecStamp = Convert.ToString(workFlowDetails.In_RecStamp);
+                var in_RecStamp = workFlowDetails.In_RecStamp;
                 var costCenter = workFlowDetails.CostCenter;
                 if (selectedAction.ToLower() == ResourceTextHelper.ResourceData["Common"]["Approve"].ToLower())
                 {
                     processWorkflowResponse = workflowManager.ApproveWorkflow(documentId, in_RecStamp, purchaseAmount, costCenter);
-                    // Success needs all three conditions: a response, a non-zero ResponseStatus
-                    // and IsProcessed. Anything else goes through HandleServiceError.
-                    if (processWorkflowResponse != null && processWorkflowResponse.ResponseStatus != 0 && processWorkflowResponse.IsProcessed)
+                    // Success needs all three conditions: a response, a ResponseStatus other than
+                    // Error and IsProcessed. Anything else goes through HandleServiceError.
+                    if (processWorkflowResponse != null && processWorkflowResponse.ResponseStatus != ResponseStatus.Error && processWorkflowResponse.IsProcessed)
                     {
                         await DisplayAlert(ResourceTextHelper.ResourceData["Common"]["Approve"],
                                      ResourceTextHelper.ResourceData["Common"]["ActioncompletedSuccessfully"],
@@ -178,7 +176,7 @@ namespace Miromex.MWF.Views
                         nextApproverLimit = workFlowDetails.Approvers.Where(x => x.DisplayName.Equals(approverName)).Select(x => x.Limit).FirstOrDefault();
                     }
                     processWorkflowResponse = workflowManager.ApproveAboveLimit(documentId, in_RecStamp, purchaseAmount, costCenter, approverName, nextApproverLimit);
-                    if (processWorkflowResponse != null && processWorkflowResponse.ResponseStatus != 0 && processWorkflowResponse.IsProcessed)
+                    if (processWorkflowResponse != null && processWorkflowResponse.ResponseStatus != ResponseStatus.Error && processWorkflowResponse.IsProcessed)
                     {
                         await DisplayAlert(ResourceTextHelper.ResourceData["Common"]["ApproveAbovelimit"],
                                      ResourceTextHelper.ResourceData["Common"]["ActioncompletedSuccessfully"],
@@ -201,7 +199,7 @@ namespace Miromex.MWF.Views
                         ReasonModel = new ReasonModel() { Reason = ResourceTextHelper.ResourceData["Common"]["WrongUser"] }
                     };
                     processWorkflowResponse = workflowManager.WrongCostCentre(_workFlowRequest);
-                    if (processWorkflowResponse != null && processWorkflowResponse.ResponseStatus != 0 && processWorkflowResponse.IsProcessed)
+                    if (processWorkflowResponse != null && processWorkflowResponse.ResponseStatus != ResponseStatus.Error && processWorkflowResponse.IsProcessed)
                     {
                         await DisplayAlert(ResourceTextHelper.ResourceData["Common"]["WrongUser"],
                                      ResourceTextHelper.ResourceData["Common"]["ActioncompletedSuccessfully"],
@@ -224,7 +222,7 @@ namespace Miromex.MWF.Views
                         ReasonModel = new ReasonModel() { Reason = EntryReason.Text }
                     };
                     processWorkflowResponse = workflowManager.DocumentReject(_workFlowRequest);
-                    if (processWorkflowResponse != null && processWorkflowResponse.ResponseStatus != 0 && processWorkflowResponse.IsProcessed)
+                    if (processWorkflowResponse != null && processWorkflowResponse.ResponseStatus != ResponseStatus.Error && processWorkflowResponse.IsProcessed)
                     {
                         await DisplayAlert(ResourceTextHelper.ResourceData["Common"]["Reject"],
                                      ResourceTextHelper.ResourceData["Common"]["ActioncompletedSuccessfully"],
@@ -278,12 +276,12 @@ namespace Miromex.MWF.Views
         }
         protected override async void OnAppearingAnimationEnd()
         {
-            uint i = 400;
+            uint animationDuration = 400;
             // The list animation and a 200 ms delay run together, so the submit button starts
             // fading in only after at least 200 ms and once the list has settled.
             await Task.WhenAll
                  (
-                      listViewApproval.TranslateTo(0, 0, i, Easing.SpringOut),
+                      listViewApproval.TranslateTo(0, 0, animationDuration, Easing.SpringOut),
                       listViewApproval.FadeTo(1, 250),
                       new Func<Task>(async () => await Task.Delay(200)).Invoke());
             await Task.WhenAll(BtnSubmitAction.ScaleTo(1, 250), BtnSubmitAction.FadeTo(1, 250));
@@ -344,7 +342,7 @@ namespace Miromex.MWF.Views
             {
                 progressIndicator.HideDialog();
             }
-            if (logOutResponse != null && logOutResponse.ResponseStatus != 0 && logOutResponse.IsLogout)
+            if (logOutResponse != null && logOutResponse.ResponseStatus != ResponseStatus.Error && logOutResponse.IsLogout)
             {
                 App.IsUserLoggedIn = false;
                 // The login state and token are cleared before navigating, so the login page

@@ -122,7 +122,7 @@ namespace Miromex.MWF.Views
                 DeviceToken = ResourceTextHelper.ResourceData["Common"]["AndroidPrefix"] + (!string.IsNullOrEmpty(App.FirebaseDeviceToken) ? App.FirebaseDeviceToken : ConfigurationHelper.Settings.DeviceToken)
             };
 
-            if (!AreCredentialsEmpty(user))
+            if (!AreCredentialsEntered(user))
             {
                 await DisplayAlert(ResourceTextHelper.ResourceData["Common"]["Alert"], ResourceTextHelper.ResourceData["LoginPage"]["EmptyUserName"], ResourceTextHelper.ResourceData["Common"]["OK"]);
             }
@@ -145,7 +145,6 @@ namespace Miromex.MWF.Views
                 }
                 if (isValid.Key)
                 {
-                     new ContentPage(); ;
                     App.IsUserLoggedIn = true;
                     SetSettingsFile(settings);
                     SetIdleTimer(settings.Idle);
@@ -168,18 +167,15 @@ namespace Miromex.MWF.Views
 
                 if (idle != 0)
                 {
-                    var idle1 = idle * Convert.ToDouble(60);
-                    int idle2 = Convert.ToInt32(idle1);
-
                     var idelTimer = DependencyService.Get<Interface.IIdelTimer>();
-                    idelTimer.StartTimerWithSec(idle2);
+                    idelTimer.StartTimerWithSec(Convert.ToInt32(idle * 60));
                 }
             }
         }
 
-        private bool AreCredentialsEmpty(LoginModel user)
+        private bool AreCredentialsEntered(LoginModel user)
         {
-            return (!string.IsNullOrEmpty(user.UserName) && !string.IsNullOrEmpty(user.Password)) ? true : false;
+            return !string.IsNullOrEmpty(user.UserName) && !string.IsNullOrEmpty(user.Password);
         }
 
         protected async void OnSettingsButtonClicked(object sender, EventArgs e)

@@ -28,8 +28,7 @@ namespace Miromex.MWF.Views
         {
             // If the file gives no settings, nothing below runs and the fields keep their empty
             // XAML state.
-            Settings settings = new Settings();
-            settings = await GetSettingsFile();
+            Settings settings = await GetSettingsFile();
             if (settings != null)
             {
                 // The timeout is always taken from ConfigurationHelper, so any timeout value

@@ -23,7 +23,7 @@ namespace Miromex.MWF.Views
 		private ElectronicFormNameList formNameList = new ElectronicFormNameList();
 		private WorkFlowDetails workFlowDetails = new WorkFlowDetails();
 		#endregion
-		#region Costructors
+		#region Constructors
 		public WorkflowDetailPage(string documentIdParam)
 		{
 			InitializeComponent();
@@ -253,8 +253,7 @@ namespace Miromex.MWF.Views
 			var purchaseAmount = workFlowDetails.PurchaseAmount == null ? "0" : Convert.ToString(workFlowDetails.PurchaseAmount);
 			var costCenter = workFlowDetails.CostCenter;
 			WorkflowManager workflowManager = new WorkflowManager();
-			ApproveAllowedResponse approveAllowedResponse = new ApproveAllowedResponse();
-			approveAllowedResponse = workflowManager.ApproveAllowed(documentId, purchaseAmount, costCenter);
+			ApproveAllowedResponse approveAllowedResponse = workflowManager.ApproveAllowed(documentId, purchaseAmount, costCenter);
 			if (approveAllowedResponse != null && approveAllowedResponse.ResponseStatus != ResponseStatus.Error)
 			{
 				return approveAllowedResponse.IsAllowed;
@@ -275,7 +274,6 @@ namespace Miromex.MWF.Views
 		{
 			try
 			{
-				var item = e.Item;
 				byte[] documentContent = null;
 				// The id comes from the hidden DocumentId label bound to the details, not from the
 				// documentId field. When that label is empty, nothing is downloaded or opened.
@@ -330,10 +328,9 @@ namespace Miromex.MWF.Views
 
 		protected void OnAddCommentButtonClicked(object sender, EventArgs e)
 		{
-			WorkFlowDetails workFlowDetails = new WorkFlowDetails();
 			// The comment popup gets the details currently bound to the page, so it reflects the
 			// last successful load.
-			workFlowDetails = (WorkFlowDetails)stkWorkFlowDetails.BindingContext;
+			WorkFlowDetails workFlowDetails = (WorkFlowDetails)stkWorkFlowDetails.BindingContext;
 			Navigation.PushPopupAsync(new AddCommentPage(workFlowDetails));
 		}
 
