@@ -18,7 +18,7 @@ namespace Miromex.MWF.Droid
     public class MyFirebaseMessagingService : FirebaseMessagingService
     {
         private const string TAG = "MyFirebaseMsgService";
-        Org.Json.JSONObject obj;
+        Org.Json.JSONObject notificationJson;
         private string body = string.Empty, dataMsg = string.Empty, title = string.Empty;
         private System.Random rnd;
         public static string NOTIFICATION_CHANNEL_ID = "com.miromex.synergizewf";
@@ -37,9 +37,9 @@ namespace Miromex.MWF.Droid
         {
             dataMsg = getNotificationData(message);
             Log.Debug(TAG, dataMsg);
-            obj = new Org.Json.JSONObject(dataMsg);
-            title = obj.GetString("title");
-            body = obj.GetString("body");
+            notificationJson = new Org.Json.JSONObject(dataMsg);
+            title = notificationJson.GetString("title");
+            body = notificationJson.GetString("body");
 
             SendNotification(title, body, dataMsg, MainApplication.IsApplicationInForeground());
         }
@@ -68,7 +68,7 @@ namespace Miromex.MWF.Droid
                 .SetContentIntent(pendingIntent);
 
             var manager = NotificationManager.FromContext(this);
-            if ((int)Build.VERSION.SdkInt >= 26)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
             {
                 NotificationImportance importance = NotificationImportance.High;
                 var notificationChannel = new NotificationChannel(NOTIFICATION_CHANNEL_ID, "SynergizeMobileWorkflow", importance);
@@ -82,12 +82,12 @@ namespace Miromex.MWF.Droid
         string getNotificationData(RemoteMessage message)
         {
             var dict = message.Data;
-            Org.Json.JSONObject jSON = new Org.Json.JSONObject();
+            Org.Json.JSONObject dataJson = new Org.Json.JSONObject();
             foreach (var data in dict)
             {
-                jSON.Put(data.Key, data.Value);
+                dataJson.Put(data.Key, data.Value);
             }
-            return jSON.ToString();
+            return dataJson.ToString();
         }
         int getRandomId()
         {

@@ -59,11 +59,11 @@ namespace Miromex.MWF.Droid.Helper
                     break;
             }
 
-            var brs = CombineWithinFolder(Android.OS.Environment.ExternalStorageDirectory.AbsolutePath, filename + extension);
-            System.IO.File.WriteAllBytes(brs, bytes);
-            var lll = new Java.IO.File(brs);
-            lll.SetReadable(true);
-            Android.Net.Uri pdfPath = Android.Net.Uri.FromFile(lll);
+            var externalPath = CombineWithinFolder(Android.OS.Environment.ExternalStorageDirectory.AbsolutePath, filename + extension);
+            System.IO.File.WriteAllBytes(externalPath, bytes);
+            var externalFile = new Java.IO.File(externalPath);
+            externalFile.SetReadable(true);
+            Android.Net.Uri pdfPath = Android.Net.Uri.FromFile(externalFile);
             Intent intent = new Intent(Intent.ActionView);
             intent.SetDataAndType(pdfPath, mimeType);
             intent.SetFlags(ActivityFlags.NewTask|ActivityFlags.ClearWhenTaskReset);
